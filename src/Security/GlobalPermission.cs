@@ -1,7 +1,6 @@
 using System;
 using Telerik.Security;
 using Telerik.Security.Permissions;
-using Telerik.Security.Configuration;
 using Telerik.Polls.Security;
 
 namespace Telerik.Polls.Security

@@ -1,6 +1,5 @@
 using System;
 using Telerik.Security.Permissions;
-using Telerik.Security.Configuration;
 
 namespace Telerik.Polls.Security
 {

@@ -10,11 +10,8 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using Telerik.Polls.Resources;
 using Telerik.Cms.Web.UI;
-using Telerik.Cms.Web.UI.Design;
 using Telerik.Web.UI;
-using Telerik.Web.UI.Calendar;
 using Telerik.WebControls;
-using Telerik.Support.Diagnostics;
 
 namespace Telerik.Polls.WebControls
 {

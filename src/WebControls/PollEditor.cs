@@ -11,7 +11,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 
 using Telerik.Cms.Web.UI;
-using Telerik.Framework.Persistence;
 using Telerik.Framework.Web;
 using Telerik.Polls.Resources;
 using Telerik.Personalization;

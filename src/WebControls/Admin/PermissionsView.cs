@@ -1,16 +1,11 @@
 using System;
-using Telerik.Polls.Rules;
 using Telerik.Cms.Web.UI;
 
 using Telerik.Security;
-using Telerik.Security.WebControls.Rules;
 using System.Web.UI.WebControls;
-using Telerik.Polls.Web.UI;
 using Telerik.Polls.Security;
 using Telerik.Security.WebControls;
-using Telerik.Framework.Web.Events;
 using Telerik.Polls.Resources;
-using Telerik.Polls.Serialization;
 using Telerik.Personalization;
 using System.Web.UI.HtmlControls;
 using System.ComponentModel;

@@ -11,17 +11,13 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Xml.Serialization;
-using Telerik.Web.Design;
 using Telerik.Security;
 using Telerik.Security.Permissions;
 using Telerik.Cms.Web.UI;
 using Telerik.Polls;
 using Telerik.Polls.Resources;
 using Telerik.Polls.Security;
-using Telerik.Polls.Config;
 using System.Collections.Generic;
-using Telerik.Security.Principals;
-using Telerik.Polls.GlobalConstants;
 using System.ComponentModel.Design;
 
 #endregion

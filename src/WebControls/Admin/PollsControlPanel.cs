@@ -8,15 +8,12 @@ using System.Web.SessionState;
 using System.Xml.Serialization;
 using Telerik.Cms.Web.UI.Backend;
 using Telerik.Polls;
-using Telerik.Polls.Config;
 using Telerik.Polls.Resources;
 using Telerik.Polls.Security;
-using Telerik.Security.Principals;
 using Telerik.Web;
 using Telerik.Security;
 using Telerik.Security.Permissions;
 using System.Web.UI.WebControls;
-using Telerik.Polls.GlobalConstants;
 
 #endregion
 namespace Telerik.Polls.WebControls.Admin
