@@ -53,6 +53,8 @@ namespace Telerik.Polls
         public PollManager(string provider)
             : base(provider)
         {
+            // Without a provider name the personalized default applies here too.
+            _personalizedProviderName = PersonalizationManager.DefaultInstance.GetModuleValue<string>("defaultProvider", ModuleName);
         }
         #endregion
 

@@ -74,9 +74,9 @@ namespace Telerik.Polls
         public IPersonalizationSetting CreateSettingPanel()
         {
             PollModulePersonalizationSetting setting = new PollModulePersonalizationSetting();
-            // The setting is tied to this module by Name ("poll"), not by PollManager.ModuleName
-            // ("Polls").
-            setting.ModuleName = this.Name;
+            // The setting is saved under PollManager.ModuleName ("Polls"), the name PollManager
+            // reads the default provider under.
+            setting.ModuleName = new PollManager().ModuleName;
 
             var pSection = ConfigHelper.PollsHandler;
             // When these attributes are absent the section supplies defaults: order 8 and the

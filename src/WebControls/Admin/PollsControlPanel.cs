@@ -147,11 +147,13 @@ namespace Telerik.Polls.WebControls.Admin
         #region Helpers
         protected override string GetDefaultProviderName()
         {
-            // The configured default provider is offered only to users with the View right on it.
-            // Otherwise the empty string means no default.
-            GlobalPermission gPerms = new GlobalPermission((GlobalPermissions)PollManager.SecurityRoots[ConfigHelper.PollsHandler.DefaultProvider], CrudRights.View);
+            // The module's default provider (the personalized one, else the configured one) is
+            // offered only to users with the View right on it. Otherwise the empty string means
+            // no default.
+            string defaultProvider = new PollManager().DefaultProvider;
+            GlobalPermission gPerms = new GlobalPermission((GlobalPermissions)PollManager.SecurityRoots[defaultProvider], CrudRights.View);
             if (gPerms.CheckDemand())
-                return ConfigHelper.PollsHandler.DefaultProvider;
+                return defaultProvider;
             return string.Empty;
         }
         protected override string[] GetProviderNames()
