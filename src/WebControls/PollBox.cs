@@ -888,6 +888,7 @@ namespace Telerik.Polls.WebControls
 				}
 
 				//setting up the control
+				this.ResultsBox.ProviderName = this.ProviderName;
 				this.ResultsBox.PollId = this.PollId;
 
 				if (this.AjaxControl != null)

@@ -378,7 +378,7 @@ namespace Telerik.Polls.WebControls
             {
                 if (manager == null)
                 {
-                    manager = new PollManager();
+                    manager = new PollManager(this.ProviderName);
                 }
 
                 return manager;

@@ -56,7 +56,8 @@ namespace Telerik.Cms.Web.UI
             {
                 if ((id == null || child.ID == id) && type.IsInstanceOfType(child))
                     return child;
-                Control found = Find(child, type, id);
+                // HasControls does not make a composite control create its children early.
+                Control found = child.HasControls() ? Find(child, type, id) : null;
                 if (found != null)
                     return found;
             }

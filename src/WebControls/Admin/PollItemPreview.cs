@@ -247,7 +247,9 @@ namespace Telerik.Polls.WebControls.Admin
 				DownEditButton.Visible = false;
 			}
 
-			// The embedded poll box renders the same poll that this view previews.
+			// The embedded poll box renders the same poll, from the same provider, that this view
+			// previews.
+			PollBox.ProviderName = this.ProviderName;
 			PollBox.PollId = this.DataItemId;
 		}
 

@@ -87,9 +87,8 @@ namespace Telerik.Cms.Web.UI.Backend
                 this.Controls.AddAt(2, new MessageControl { ID = "commandMessage", Message = message });
         }
 
-        protected override void OnPreRender(System.EventArgs e)
+        protected override void Render(HtmlTextWriter writer)
         {
-            base.OnPreRender(e);
             // The heading names the view shown deepest down, when it has a title of its own.
             Control view = this;
             string title = null;
@@ -101,6 +100,7 @@ namespace Telerik.Cms.Web.UI.Backend
             }
             if (title != null)
                 this.Controls[1].Controls.Add(new LiteralControl(" &gt; " + HttpUtility.HtmlEncode(title)));
+            base.Render(writer);
         }
     }
 }
