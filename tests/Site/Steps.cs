@@ -1,0 +1,66 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+
+namespace Telerik.Polls.Tests.Site
+{
+    /// <summary>
+    /// What an editor and the page editor do on the example site, in the steps the tests share.
+    /// </summary>
+    public static class Steps
+    {
+        /// <summary>
+        /// Creates a poll on the new poll screen (one question, three answers) and returns its id.
+        /// </summary>
+        public static string CreatePoll(this WebSession admin, string title, string question, params string[] answers)
+        {
+            admin.Get("Admin/Default.aspx?View=all/PollItemNew");
+            var values = new Dictionary<string, string> { { "pollTitle", title }, { "questionFields$ctl00$questionText", question } };
+            for (int i = 0; i < answers.Length; i++)
+                values["questionFields$ctl00$answerFields$ctl0" + i + "$answerTxtBox"] = answers[i];
+            admin.Post(values, button: "$okBtn");
+            return admin.PollId(title);
+        }
+
+        /// <summary>The id of the listed poll with this title.</summary>
+        public static string PollId(this WebSession admin, string title)
+        {
+            return Regex.Match(admin.Page, "Param=([0-9a-f-]{36})\"[^>]*>" + Regex.Escape(title) + "</a>").Groups[1].Value;
+        }
+
+        /// <summary>
+        /// Places the poll on the public page with these properties of the control, as the page
+        /// editor keeps them.
+        /// </summary>
+        public static void PlacePoll(this SiteFixture site, string pollId, params string[] properties)
+        {
+            var lines = new List<string> { "PollId=" + pollId };
+            lines.AddRange(properties);
+            Directory.CreateDirectory(Path.Combine(site.SitePath, "App_Data"));
+            File.WriteAllLines(Path.Combine(site.SitePath, "App_Data", "page.txt"), lines);
+        }
+
+        /// <summary>Votes for the answer with this text on the public page.</summary>
+        public static WebSession Vote(this WebSession visitor, string answer)
+        {
+            Match radio = Regex.Match(visitor.Page, "name=\"([^\"]*)\" value=\"([^\"]*)\" /><label for=\"[^\"]*\">" + Regex.Escape(answer) + "</label>");
+            return visitor.Post(new Dictionary<string, string> { { radio.Groups[1].Value, radio.Groups[2].Value } }, button: "voteBtn");
+        }
+
+        /// <summary>
+        /// Gives the Editors role these rights (View, Create, Modify, Delete, ChangePermissions by
+        /// their column 0 to 4) on the default provider's polls, through the permissions screen.
+        /// </summary>
+        public static WebSession SetEditorRights(this WebSession admin, params int[] columns)
+        {
+            admin.Get("Admin/Default.aspx?View=globalPerm");
+            var values = new Dictionary<string, string>();
+            foreach (string box in admin.Fields().Keys)
+                if (Regex.IsMatch(box, @"PermissionSet1\$r1_\d$"))
+                    values[box] = null;
+            foreach (int column in columns)
+                values[admin.Name("PermissionSet1$r1_" + column)] = "on";
+            return admin.Post(values, button: "PermissionSet1$save");
+        }
+    }
+}
