@@ -10,19 +10,11 @@ using Xunit;
 namespace Telerik.Polls.Tests
 {
     /// <summary>
-    /// The database provider against SQLite, through PollManager. The configured providers are
-    /// built once per application domain, so every test shares one database file in a temp folder.
+    /// The database provider against SQLite, through PollManager.
     /// </summary>
     public class ProviderTests
     {
-        static ProviderTests()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), "polls-tests-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            AppDomain.CurrentDomain.SetData("DataDirectory", folder);
-        }
-
-        private readonly PollManager manager = new PollManager("sqlite");
+        private readonly PollManager manager = TestDatabase.Manager();
 
         private IPollItem NewPoll(string title, params string[] answers)
         {
@@ -209,10 +201,13 @@ namespace Telerik.Polls.Tests
         public void VariablesAndPollsAreKeptPerApplication()
         {
             PollManager other = new PollManager("other");
-            manager.SetVariable(Variables.SecurityRootID, "first");
-            manager.SetVariable(Variables.SecurityRootID, "second");
-            Assert.Equal("second", manager.GetVariable(Variables.SecurityRootID));
-            Assert.Null(other.GetVariable(Variables.SecurityRootID));
+            string first = Guid.NewGuid().ToString(), second = Guid.NewGuid().ToString(), others = Guid.NewGuid().ToString();
+            other.SetVariable(Variables.SecurityRootID, others);
+            manager.SetVariable(Variables.SecurityRootID, first);
+            manager.SetVariable(Variables.SecurityRootID, second);
+            Assert.Equal(second, manager.GetVariable(Variables.SecurityRootID));
+            Assert.Equal(others, other.GetVariable(Variables.SecurityRootID));
+            Assert.Null(manager.Provider.GetVariable("never set"));
 
             IPollItem poll = NewPoll("Mine", "a");
             Assert.Null(other.GetPollById(poll.ID));
