@@ -99,6 +99,41 @@ namespace Telerik.Web
         {
             get { return this.commandPnls ?? new ICommandPanel[0]; }
         }
+
+        protected override ControlCollection CreateControlCollection()
+        {
+            return new ScreenCollection(this);
+        }
+
+        /// <summary>
+        /// Mono restores control state by the order in which controls registered for it, not by
+        /// their ids: the controls of a screen the panel clears give up their registrations, so the
+        /// next screen does not get their state.
+        /// </summary>
+        private sealed class ScreenCollection : ControlCollection
+        {
+            public ScreenCollection(ControlPanelBase owner) : base(owner) { }
+
+            public override void Clear()
+            {
+                Page page = this.Owner.Page;
+                if (page != null && this.Count > 0)
+                {
+                    foreach (Control control in this)
+                        Unregister(page, control);
+                    ((ControlPanelBase)this.Owner).ClearChildControlState();
+                }
+                base.Clear();
+            }
+
+            private static void Unregister(Page page, Control control)
+            {
+                page.UnregisterRequiresControlState(control);
+                if (control.HasControls())
+                    foreach (Control child in control.Controls)
+                        Unregister(page, child);
+            }
+        }
     }
 
     /// <summary>

@@ -92,6 +92,11 @@ namespace Telerik.Cms.Web.UI
         /// </summary>
         public Control FindControl(Type type, string id, bool required)
         {
+            // Mono builds a loaded template's user control only when it joins the page; ASP.NET
+            // on .NET Framework builds it at once, and callers look controls up before that.
+            foreach (Control child in this.Controls)
+                if (child is UserControl && this.owner.Page != null)
+                    ((UserControl)child).InitializeAsUserControl(this.owner.Page);
             Control control = TemplateLoader.Find(this, type, id);
             if (control == null && required)
                 throw new InvalidOperationException(string.Format("The template of {0} must contain a {1} with ID \"{2}\".", typeof(TOwner).Name, type.Name, id));
