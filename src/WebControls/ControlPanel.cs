@@ -227,11 +227,11 @@ namespace Telerik.Polls.WebControls
 
             permissions.Demand();
 
-            // A query string of "mode=insert" takes precedence over the mode restored from control
-            // state; with Create rights the editor opens in insert mode and the switch below is
-            // skipped, and without them a warning is queued and the restored mode is built as
-            // usual.
-            if (Page!=null && !string.IsNullOrEmpty(Page.Request.QueryString["mode"])
+            // On the first request a query string of "mode=insert" opens the editor; postbacks keep
+            // the mode restored from control state. With Create rights the editor opens in insert
+            // mode and the switch below is skipped, and without them a warning is queued and the
+            // restored mode is built as usual.
+            if (Page!=null && !Page.IsPostBack && !string.IsNullOrEmpty(Page.Request.QueryString["mode"])
                 && Page.Request.QueryString["mode"]=="insert")
             {
                 if (Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Create).CheckDemand())
