@@ -48,6 +48,18 @@ namespace Telerik.Cms.Web.UI
         }
 
         /// <summary>
+        /// Instantiates the template in a new container of the owner's.
+        /// </summary>
+        internal static GenericContainer<TOwner> Instantiate<TOwner>(TOwner owner, ITemplate template) where TOwner : Control
+        {
+            var container = new GenericContainer<TOwner>(owner);
+            if (template != null)
+                template.InstantiateIn(container);
+            owner.Controls.Add(container);
+            return container;
+        }
+
+        /// <summary>
         /// Finds a control by ID (any, when null) and type at any depth.
         /// </summary>
         internal static Control Find(Control parent, Type type, string id)
@@ -193,13 +205,7 @@ namespace Telerik.Cms.Web.UI
             get
             {
                 if (this.container == null)
-                {
-                    this.container = new GenericContainer<SimpleControl>(this);
-                    ITemplate template = this.LayoutTemplate;
-                    if (template != null)
-                        template.InstantiateIn(this.container);
-                    this.Controls.Add(this.container);
-                }
+                    this.container = TemplateLoader.Instantiate<SimpleControl>(this, this.LayoutTemplate);
                 return this.container;
             }
         }

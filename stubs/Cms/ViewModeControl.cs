@@ -99,13 +99,7 @@ namespace Telerik.Cms.Web.UI
             get
             {
                 if (this.container == null)
-                {
-                    this.container = new GenericContainer<ViewModeControl<THost>>(this);
-                    ITemplate template = TemplateLoader.Load(this, this.LayoutTemplatePath, this.LayoutTemplateName, this.GetType().Assembly);
-                    if (template != null)
-                        template.InstantiateIn(this.container);
-                    this.Controls.Add(this.container);
-                }
+                    this.container = TemplateLoader.Instantiate<ViewModeControl<THost>>(this, TemplateLoader.Load(this, this.LayoutTemplatePath, this.LayoutTemplateName, this.GetType().Assembly));
                 return this.container;
             }
         }
