@@ -21,16 +21,11 @@ namespace Telerik.Security
 
         private static readonly Dictionary<Guid, Rights> store = new Dictionary<Guid, Rights>();
 
-        private readonly string providerName;
-
+        /// <summary>
+        /// One store serves every security provider.
+        /// </summary>
         public SecurityManager(string providerName)
         {
-            this.providerName = providerName;
-        }
-
-        public string ProviderName
-        {
-            get { return this.providerName; }
         }
 
         public static string GetCurrentUserName()

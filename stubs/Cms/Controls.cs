@@ -296,22 +296,7 @@ namespace Telerik.Cms.Web.UI
     {
         public WebSysTemplateAttribute(string templateName, string descriptionKey, string folder, bool isFrontend, string date)
         {
-            this.TemplateName = templateName;
-            this.DescriptionKey = descriptionKey;
-            this.Folder = folder;
-            this.IsFrontend = isFrontend;
-            this.Date = date;
         }
-
-        public string TemplateName { get; private set; }
-
-        public string DescriptionKey { get; private set; }
-
-        public string Folder { get; private set; }
-
-        public bool IsFrontend { get; private set; }
-
-        public string Date { get; private set; }
     }
 
     /// <summary>

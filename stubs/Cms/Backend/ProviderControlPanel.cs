@@ -12,13 +12,14 @@ namespace Telerik.Cms.Web.UI.Backend
 {
     public abstract class ProviderControlPanel<THost> : ViewModeControl<THost>, IControlPanel where THost : Control
     {
-        private readonly bool autoGenerateViewCommands;
         private readonly List<ICommandPanel> commandPanels = new List<ICommandPanel>();
         private string providerName;
 
+        /// <summary>
+        /// The views are reached through the module's own commands; no view commands are generated.
+        /// </summary>
         protected ProviderControlPanel(bool autoGenerateViewCommands)
         {
-            this.autoGenerateViewCommands = autoGenerateViewCommands;
         }
 
         public virtual string ProviderSelectorPanelTitle { get; set; }
