@@ -256,16 +256,7 @@ namespace Telerik.Polls.Data
             if (pollId == null)
                 return null;
 
-            IPollItem poll = this.GetPollById(ToGuid(pollId));
-            if (poll != null)
-            {
-                foreach (IQuestionItem question in poll.Questions)
-                {
-                    if (question.ID == id)
-                        return question;
-                }
-            }
-            return null;
+            return FindQuestion(this.GetPollById(ToGuid(pollId)), id);
         }
 
         public override void DeleteQuestion(Guid id)
@@ -321,19 +312,7 @@ namespace Telerik.Polls.Data
             if (pollId == null)
                 return null;
 
-            IPollItem poll = this.GetPollById(ToGuid(pollId));
-            if (poll != null)
-            {
-                foreach (IQuestionItem question in poll.Questions)
-                {
-                    foreach (IAnswerItem answer in question.Answers)
-                    {
-                        if (answer.ID == id)
-                            return answer;
-                    }
-                }
-            }
-            return null;
+            return FindAnswer(this.GetPollById(ToGuid(pollId)), id);
         }
 
         public override void DeleteAnswer(Guid id)
@@ -646,11 +625,9 @@ namespace Telerik.Polls.Data
 
             foreach (PollItem poll in cache.Values)
             {
-                foreach (IQuestionItem question in poll.Questions)
-                {
-                    if (question.ID == id)
-                        return question;
-                }
+                IQuestionItem question = FindQuestion(poll, id);
+                if (question != null)
+                    return question;
             }
             return null;
         }
@@ -662,6 +639,36 @@ namespace Telerik.Polls.Data
                 return null;
 
             foreach (PollItem poll in cache.Values)
+            {
+                IAnswerItem answer = FindAnswer(poll, id);
+                if (answer != null)
+                    return answer;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The question with this id in the poll's list, or null.
+        /// </summary>
+        private static IQuestionItem FindQuestion(IPollItem poll, Guid id)
+        {
+            if (poll != null)
+            {
+                foreach (IQuestionItem question in poll.Questions)
+                {
+                    if (question.ID == id)
+                        return question;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The answer with this id in the lists of the poll's questions, or null.
+        /// </summary>
+        private static IAnswerItem FindAnswer(IPollItem poll, Guid id)
+        {
+            if (poll != null)
             {
                 foreach (IQuestionItem question in poll.Questions)
                 {
