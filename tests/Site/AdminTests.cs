@@ -25,9 +25,26 @@ namespace Telerik.Polls.Tests.Site
         {
             Assert.Contains("There are no polls yet.", this.admin.Get("Admin/Default.aspx?Provider=Archive").Text);
 
-            string title = "Listed " + Guid.NewGuid();
+            // Each provider lists its own polls.
+            string title = "Listed " + Guid.NewGuid(), archived = "Archived " + Guid.NewGuid();
             this.admin.CreatePoll(title, "Up or down?", "Up", "Down");
-            Assert.Contains(title, this.admin.Get("Admin/Default.aspx").Text);
+            this.admin.CreatePollWith("Archive", null, archived, "Then or now?", "Then", "Now");
+            string polls = this.admin.Get("Admin/Default.aspx?Provider=Polls").Text;
+            Assert.Contains(title, polls);
+            Assert.DoesNotContain(archived, polls);
+            string archive = this.admin.Get("Admin/Default.aspx?Provider=Archive").Text;
+            Assert.Contains(archived, archive);
+            Assert.DoesNotContain(title, archive);
+        }
+
+        [Fact]
+        public void UnsavedAnswerIsDeleted()
+        {
+            this.admin.Get("Admin/Default.aspx?View=all/PollItemNew");
+
+            this.admin.Post(target: this.admin.Target("questionFields$ctl00$answerFields$ctl02$deleteAnswer"));
+
+            Assert.Equal(2, Regex.Matches(this.admin.Page, "answerTxtBox\" id=").Count);
         }
 
         [Fact]

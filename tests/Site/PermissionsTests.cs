@@ -57,7 +57,7 @@ namespace Telerik.Polls.Tests.Site
             try
             {
                 Assert.Contains("The polls settings were saved.", this.admin.Text);
-                Assert.Contains("There are no polls yet.", this.admin.Get("Admin/Default.aspx").Text);
+                Assert.DoesNotContain(title, this.admin.Get("Admin/Default.aspx").Text);
                 Assert.DoesNotContain(title, this.admin.Get("Editor.aspx").Text);
             }
             finally

@@ -10,12 +10,24 @@ namespace Telerik.Polls.Tests.Site
     public static class Steps
     {
         /// <summary>
-        /// Creates a poll on the new poll screen (one question, three answers) and returns its id.
+        /// Creates a poll on the default provider's new poll screen (one question of radio buttons)
+        /// and returns its id.
         /// </summary>
         public static string CreatePoll(this WebSession admin, string title, string question, params string[] answers)
         {
-            admin.Get("Admin/Default.aspx?View=all/PollItemNew");
+            return admin.CreatePollWith(null, null, title, question, answers);
+        }
+
+        /// <summary>
+        /// Creates a poll under the given provider (null: the default) with its question's answers
+        /// shown as the given type (null: radio buttons), and returns its id.
+        /// </summary>
+        public static string CreatePollWith(this WebSession admin, string provider, string questionType, string title, string question, params string[] answers)
+        {
+            admin.Get("Admin/Default.aspx?View=all/PollItemNew" + (provider == null ? "" : "&Provider=" + provider));
             var values = new Dictionary<string, string> { { "pollTitle", title }, { "questionFields$ctl00$questionText", question } };
+            if (questionType != null)
+                values["questionFields$ctl00$qtypes"] = questionType;
             for (int i = 0; i < answers.Length; i++)
                 values["questionFields$ctl00$answerFields$ctl0" + i + "$answerTxtBox"] = answers[i];
             admin.Post(values, button: "$okBtn");
@@ -40,11 +52,16 @@ namespace Telerik.Polls.Tests.Site
             File.WriteAllLines(Path.Combine(site.SitePath, "App_Data", "page.txt"), lines);
         }
 
-        /// <summary>Votes for the answer with this text on the public page.</summary>
-        public static WebSession Vote(this WebSession visitor, string answer)
+        /// <summary>Votes for the answers with these texts on the public page.</summary>
+        public static WebSession Vote(this WebSession visitor, params string[] answers)
         {
-            Match radio = Regex.Match(visitor.Page, "name=\"([^\"]*)\" value=\"([^\"]*)\" /><label for=\"[^\"]*\">" + Regex.Escape(answer) + "</label>");
-            return visitor.Post(new Dictionary<string, string> { { radio.Groups[1].Value, radio.Groups[2].Value } }, button: "voteBtn");
+            var values = new Dictionary<string, string>();
+            foreach (string answer in answers)
+            {
+                Match box = Regex.Match(visitor.Page, "name=\"([^\"]*)\" value=\"([^\"]*)\" /><label for=\"[^\"]*\">" + Regex.Escape(answer) + "</label>");
+                values[box.Groups[1].Value] = box.Groups[2].Value;
+            }
+            return visitor.Post(values, button: "voteBtn");
         }
 
         /// <summary>

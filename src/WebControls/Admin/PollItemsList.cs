@@ -352,7 +352,7 @@ namespace Telerik.Polls.WebControls.Admin
 
         #region Methods
         /// <summary>
-        /// Builds an ObjectDataSource that calls PollManager.GetPolls(queryFilter, sortExp). The
+        /// Builds an ObjectDataSource that calls the control's Manager.GetPolls(queryFilter, sortExp). The
         /// empty "queryFilter" default is replaced by FilterQuery in dataSource_Selecting before
         /// each select.
         /// </summary>
@@ -366,6 +366,7 @@ namespace Telerik.Polls.WebControls.Admin
             this.dataSource.SelectParameters.Add("queryFilter", "");
             this.dataSource.SortParameterName = "sortExp";
             this.dataSource.Selecting += new ObjectDataSourceSelectingEventHandler(dataSource_Selecting);
+            this.dataSource.ObjectCreating += (sender, e) => e.ObjectInstance = this.Manager;
         }
 
         /// <summary>
