@@ -26,7 +26,7 @@
                         <asp:Literal ID="index" runat="server" />.
                         <asp:TextBox ID="answerTxtBox" runat="server" Text='<%# Eval("Text") %>' />
                         <telerik:RadColorPicker ID="colorPicker" runat="server" />
-                        <asp:LinkButton ID="deleteAnswer" runat="server" CausesValidation="false" Text="Delete answer" />
+                        <asp:LinkButton ID="deleteAnswer" runat="server" CausesValidation="false" EnableViewState="false" Text="Delete answer" />
                     </p>
                 </ItemTemplate>
             </asp:Repeater>
