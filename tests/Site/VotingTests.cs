@@ -39,6 +39,17 @@ namespace Telerik.Polls.Tests.Site
         }
 
         [Fact]
+        public void CheckBoxQuestionCountsEveryTickedBox()
+        {
+            this.site.PlacePoll(this.admin.CreatePollWith(null, "Checkbox", "Dishes " + Guid.NewGuid(), "Which dishes?", "Soup", "Salad", "Pie"));
+
+            string results = this.Visitor().Vote("Soup", "Pie").Text;
+
+            Assert.Contains("Soup 50.00% Salad 0.00% Pie 50.00%", results);
+            Assert.Contains("Total of votes : 1", results);
+        }
+
+        [Fact]
         public void UnansweredQuestionIsRefusedAndCountsNothing()
         {
             this.site.PlacePoll(this.admin.CreatePoll("Refused " + Guid.NewGuid(), "Tea or coffee?", "Tea", "Coffee"));
