@@ -115,6 +115,9 @@ namespace Telerik.Polls.Tests.Site
 
             Assert.Contains("Seen? Seen Unseen", preview);
             Assert.Contains("Edit this poll", preview);
+
+            // A poll that does not exist leaves the panel its own title.
+            Assert.Contains("<h1>Polls</h1>", this.admin.Get("Admin/Default.aspx?View=all/PollItemPreview&Param=" + Guid.NewGuid()).Page);
         }
 
         [Fact]
@@ -151,7 +154,7 @@ namespace Telerik.Polls.Tests.Site
         {
             this.admin.SetEditorRights(0);
             string title = "Not yours " + Guid.NewGuid();
-            this.admin.CreatePoll(title, "Mine?", "Yes", "No");
+            string edit = "Admin/Default.aspx?View=all/PollItemEdit&Param=" + this.admin.CreatePoll(title, "Mine?", "Yes", "No");
 
             WebSession editor = new WebSession(this.site).SignIn("editor", "editor").Get("Admin/Default.aspx");
 
@@ -159,6 +162,16 @@ namespace Telerik.Polls.Tests.Site
             string row = Regex.Match(editor.Page, Regex.Escape(title) + ".*?</tr>", RegexOptions.Singleline).Value;
             Assert.Contains("Delete", row);
             Assert.DoesNotContain("delete&#39;", row);
+
+            // Deleting a question or an answer posted back from the edit screen is refused.
+            foreach (string command in new[] { "questionFields$ctl00$answerFields$ctl00$deleteAnswer", "questionFields$ctl00$deleteQuestion" })
+            {
+                editor.Page = this.admin.Get(edit).Page;
+                editor.Url = this.admin.Url;
+                Assert.Throws<InvalidOperationException>(() => editor.Post(target: editor.Target(command)));
+            }
+            Assert.Contains("Mine?", this.admin.Get(edit).Page);
+            Assert.Contains("value=\"Yes\"", this.admin.Page);
         }
     }
 }

@@ -22,9 +22,9 @@ namespace Telerik.Polls.Tests.Site
             this.client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { Timeout = TimeSpan.FromMinutes(3) };
         }
 
-        public string Page { get; private set; }
+        public string Page { get; set; }
 
-        public Uri Url { get; private set; }
+        public Uri Url { get; set; }
 
         /// <summary>The page's text without tags, white space folded.</summary>
         public string Text

@@ -116,9 +116,9 @@ namespace Telerik.Polls.WebControls.Admin
 
                 if (!showFaq && WorkAreaSection != null)
                 {
-                    // The Contains check keeps "noInfoColumn" from being appended twice. It
-                    // assumes the work-area div has a class attribute.
-                    string layoutClasses = WorkAreaSection.Attributes["class"];
+                    // The Contains check keeps "noInfoColumn" from being appended twice. A
+                    // work-area div without a class attribute starts from no classes.
+                    string layoutClasses = WorkAreaSection.Attributes["class"] ?? string.Empty;
                     if (!layoutClasses.Contains("noInfoColumn"))
                     {
                         layoutClasses += " noInfoColumn";

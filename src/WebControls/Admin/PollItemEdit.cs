@@ -416,6 +416,7 @@ namespace Telerik.Polls.WebControls.Admin
 		protected override void AddAttributesToRender(HtmlTextWriter writer)
 		{
 			CssClass = "wrapper";
+			base.AddAttributesToRender(writer);
 		}
 
 		/// <summary>
@@ -1058,13 +1059,12 @@ namespace Telerik.Polls.WebControls.Admin
 
 					if (questionText != null && questionVal != null)
 					{
-						// The key-up handler swaps apostrophes for backticks so the message cannot
-						// end the JavaScript string early; the key-down handler uses the text
-						// unchanged. 200 is the client-side length limit.
+						// Both handlers swap apostrophes for backticks so the message cannot end
+						// the JavaScript string early. 200 is the client-side length limit.
 						questionText.Attributes["onkeyup"] = "limitTextareaLength('" + questionText.ClientID + "', 200, '" + questionVal.ClientID + "', '"
 							+ Page.Server.HtmlEncode(Messages.LimitQuestionMaxSize.Replace('\'', '`')) + "')";
 						questionText.Attributes["onkeydown"] = "limitTextareaLength('" + questionText.ClientID + "', 200, '" + questionVal.ClientID + "', '"
-							+ Page.Server.HtmlEncode(Messages.LimitQuestionMaxSize) + "')";
+							+ Page.Server.HtmlEncode(Messages.LimitQuestionMaxSize.Replace('\'', '`')) + "')";
 					}
 				}
 			}
@@ -1078,6 +1078,15 @@ namespace Telerik.Polls.WebControls.Admin
 		/// <param name="e">The <see cref="System.Web.UI.WebControls.CommandEventArgs"/> instance containing the event data.</param>
 		void deleteQuestion_Command(object sender, CommandEventArgs e)
 		{
+			try
+			{
+				Manager.GetPermission(CrudRights.Create).Demand();
+			}
+			catch (System.Security.SecurityException)
+			{
+				ModifyPermission.Demand();
+			}
+
 			String args = e.CommandArgument.ToString();
 
 			String[] temp = args.Split(new Char[] { ';' });
@@ -1163,6 +1172,15 @@ namespace Telerik.Polls.WebControls.Admin
 		/// <param name="e">The <see cref="System.Web.UI.WebControls.CommandEventArgs"/> instance containing the event data.</param>
 		void deleteAnswer_Command(object sender, CommandEventArgs e)
 		{
+			try
+			{
+				Manager.GetPermission(CrudRights.Create).Demand();
+			}
+			catch (System.Security.SecurityException)
+			{
+				ModifyPermission.Demand();
+			}
+
 			IAnswerItem ans = Manager.GetAnswerById(new Guid((string)e.CommandArgument));
 
 			if (ans != null)

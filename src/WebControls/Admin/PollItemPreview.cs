@@ -108,9 +108,9 @@ namespace Telerik.Polls.WebControls.Admin
 		{
 			get
 			{
-				// Throws when no poll was found, for example when DataItemId is empty or the poll
-				// does not exist.
-				return Poll.Title;
+				// Without a poll, for example when DataItemId is empty or the poll does not exist,
+				// the base title stands.
+				return Poll != null ? Poll.Title : base.Title;
 			}
 			set
 			{
