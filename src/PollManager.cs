@@ -31,6 +31,7 @@ namespace Telerik.Polls
         /// manager instance and by PollModule.
         /// </summary>
         private static Dictionary<string, ISecured> securityRoots;
+        private static readonly object securityRootsLock = new object();
 	    private string _personalizedProviderName = string.Empty;
         #endregion
 
@@ -453,16 +454,20 @@ namespace Telerik.Polls
         {
             get
             {
-                if (securityRoots == null)
+                // The table is built under a lock, so no other thread reads it half filled.
+                lock (securityRootsLock)
                 {
-                    // Capacity matches the provider count because exactly one entry is added per
-                    // provider.
-                    securityRoots = new Dictionary<string, ISecured>(Providers.Count);
-                    foreach (string providerName in Providers.Keys)
+                    if (securityRoots == null)
                     {
-                        // Add throws on a duplicate key. Provider names are the dictionary's own
-                        // keys, so each name appears once.
-                        securityRoots.Add(providerName, new GlobalPermissions(providerName));
+                        // Capacity matches the provider count because exactly one entry is added per
+                        // provider.
+                        securityRoots = new Dictionary<string, ISecured>(Providers.Count);
+                        foreach (string providerName in Providers.Keys)
+                        {
+                            // Add throws on a duplicate key. Provider names are the dictionary's own
+                            // keys, so each name appears once.
+                            securityRoots.Add(providerName, new GlobalPermissions(providerName));
+                        }
                     }
                 }
                 return securityRoots;
