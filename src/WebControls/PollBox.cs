@@ -368,7 +368,7 @@ namespace Telerik.Polls.WebControls
 		/// <summary>
 		/// Gets or sets the css class for a DropDownList  if such is in use.
 		/// </summary>
-		[Bindable(true), Category("Appearance"), DefaultValue("CheckBoxListCssClass"), Description("Gets or sets the css class for a DropDownList  if such is in use.")]
+		[Bindable(true), Category("Appearance"), DefaultValue("DropDownListCssClass"), Description("Gets or sets the css class for a DropDownList  if such is in use.")]
 		public string DropDownListCssClass
 		{
 			get
@@ -754,7 +754,8 @@ namespace Telerik.Polls.WebControls
 			{
 				// Each entry is one question. A CheckBoxList counts every checked answer. A
 				// single-choice list counts just its selected value, which the validation above
-				// requires to be present when Validation is on.
+				// requires to be present when Validation is on; without it an unanswered
+				// question counts nothing.
 				foreach (ListControl lc in this.listControls)
 				{
 					if (lc is CheckBoxList)
@@ -774,7 +775,8 @@ namespace Telerik.Polls.WebControls
 					else
 					{
 						ListControl rbl = lc;
-						Manager.IncrementAnswerCount(new Guid(rbl.SelectedValue), 1);
+						if (rbl.SelectedItem != null)
+							Manager.IncrementAnswerCount(new Guid(rbl.SelectedValue), 1);
 					}
 				}
 			}

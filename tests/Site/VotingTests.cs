@@ -52,12 +52,17 @@ namespace Telerik.Polls.Tests.Site
         [Fact]
         public void UnansweredQuestionIsRefusedAndCountsNothing()
         {
-            this.site.PlacePoll(this.admin.CreatePoll("Refused " + Guid.NewGuid(), "Tea or coffee?", "Tea", "Coffee"));
+            string id = this.admin.CreatePoll("Refused " + Guid.NewGuid(), "Tea or coffee?", "Tea", "Coffee");
+            this.site.PlacePoll(id);
 
             WebSession visitor = this.Visitor().Post(button: "voteBtn");
 
             Assert.Contains("Please answer this question.", visitor.Text);
             Assert.Contains("No votes so far.", visitor.Post(target: visitor.Target("resultsLink")).Text);
+
+            // Without validation the vote is taken, and the unanswered question counts nothing.
+            this.site.PlacePoll(id, "Validation=False");
+            Assert.Contains("No votes so far.", this.Visitor().Post(button: "voteBtn").Text);
         }
 
         [Fact]
