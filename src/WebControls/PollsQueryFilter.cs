@@ -104,11 +104,8 @@ namespace Telerik.Polls.WebControls
             if (str.IndexOf("=") == -1)
                 return;
 
-            // Let's unescape the string first
-            str = HttpUtility.UrlDecode(str);
-
-            // Decoding happens before splitting, so an encoded '&' or '=' inside a value acts as a
-            // separator after decoding.
+            // Values are unescaped after splitting, so an encoded '&' or '=' stays inside its
+            // value.
             string[] pairs = str.Split('&');
 
             foreach (string rawPair in pairs)
@@ -119,6 +116,8 @@ namespace Telerik.Polls.WebControls
 
                 if (tmp.Length > 1)
                 {
+                    tmp[1] = HttpUtility.UrlDecode(tmp[1]);
+
                     // Keys match case-insensitively; unknown keys and pairs without '=' are
                     // skipped.
                     switch (tmp[0].ToLower())
@@ -163,15 +162,15 @@ namespace Telerik.Polls.WebControls
             StringBuilder sb = new StringBuilder();
 
             // Empty text criteria are left out; for example Title "Vote" with both flags false
-            // gives "Title=Vote&ShowActive=False&Active=False".
+            // gives "Title=Vote&ShowActive=False&Active=False". Text criteria are URL-encoded.
             if (!string.IsNullOrEmpty(_title))
-                AppendString(sb, "Title={0}", _title);
+                AppendString(sb, "Title={0}", HttpUtility.UrlEncode(_title));
 
             if (_culture != null)
                 AppendString(sb, "Culture={0}", _culture);
  
             if (!string.IsNullOrEmpty(_owner))
-                AppendString(sb, "Owner={0}", _owner);
+                AppendString(sb, "Owner={0}", HttpUtility.UrlEncode(_owner));
 
             if (_startDate != null)
                 AppendString(sb, "StartDate={0}", _startDate);
@@ -187,7 +186,8 @@ namespace Telerik.Polls.WebControls
         }
 
         /// <summary>
-        /// Puts '&amp;' before every pair except the first; values are not URL-encoded here.
+        /// Puts '&amp;' before every pair except the first; values are not URL-encoded here, but
+        /// the text criteria come encoded.
         /// </summary>
         private StringBuilder AppendString(StringBuilder str, string format, object arg)
         {
