@@ -15,7 +15,7 @@ namespace Telerik.Polls.Tests
     {
         private readonly PollManager manager = TestDatabase.Manager();
 
-        private static void SignIn(string user)
+        internal static void SignIn(string user)
         {
             Thread.CurrentPrincipal = new GenericPrincipal(new GenericIdentity(user), new string[0]);
         }

@@ -100,11 +100,11 @@ namespace Telerik.Polls.WebControls
                     else
                         this.itemTemplate = new DefaultTemplate();
                 }
-
-                // If Page is null and no template was set, itemTemplate is still null at this
-                // point.
-                this.itemTemplate.InstantiateIn(this.cnt);
             }
+
+            // A template set in code is instantiated too. If Page is null and no template was
+            // set, itemTemplate is still null at this point.
+            this.itemTemplate.InstantiateIn(this.cnt);
 
             // Every button the template exposes through the container must exist, because handlers
             // are attached without null checks.
@@ -208,9 +208,8 @@ namespace Telerik.Polls.WebControls
                 {
                     LinkButton btn = (LinkButton)button;
 
-                    // This assumes a non-null sender is a LinkButton. Any other button type ends
-                    // up with its ID compared against a null reference.
-                    if (obj != null && btn.ID == (obj as LinkButton).ID)
+                    // A non-null sender is the clicked button, of whatever type.
+                    if (obj != null && btn.ID == ((Control)obj).ID)
                         btn.CssClass = "sel";
                     else
                         btn.CssClass = "";

@@ -79,7 +79,7 @@ namespace Telerik.Polls.WebControls
 				if (manager == null)
 				{
 					EnsureChildControls();
-					manager = new PollManager();
+					manager = new PollManager(this.ProviderName);
 				}
 
 				return manager;
@@ -632,6 +632,7 @@ namespace Telerik.Polls.WebControls
         protected override void AddAttributesToRender(HtmlTextWriter writer)
         {
             CssClass = "wrapper";
+            base.AddAttributesToRender(writer);
         }
         
 	    protected override void CreateChildControls()
@@ -726,18 +727,24 @@ namespace Telerik.Polls.WebControls
             // Modify checks passes
             if (this.mode == Modes.Edit)
             {
-				// Reset and release are wired only in edit mode, where a stored poll exists.
-				cnt.ResetVotes.Command+=new CommandEventHandler(resetCounters_Command);
-				cnt.ReleaseIps.Command += new CommandEventHandler(releaseBlockedIps_Command);
+				// Reset and release are wired only in edit mode, where a stored poll exists, and only
+				// when the template has them.
+				if (cnt.ResetVotes != null)
+					cnt.ResetVotes.Command+=new CommandEventHandler(resetCounters_Command);
+				if (cnt.ReleaseIps != null)
+					cnt.ReleaseIps.Command += new CommandEventHandler(releaseBlockedIps_Command);
                 // Delete checks passes
-                if (this.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Delete).CheckDemand())
+                if (cnt.DeleteButton != null)
                 {
-                    ((Control)cnt.DeleteButton).Visible = true;   
-                    cnt.DeleteButton.Command += new CommandEventHandler(this.Delete_Command);
-                }
-                else
-                {
-                    ((Control)cnt.DeleteButton).Visible = false;   
+                    if (this.Manager.GetPermission(Telerik.Security.Permissions.CrudRights.Delete).CheckDemand())
+                    {
+                        ((Control)cnt.DeleteButton).Visible = true;   
+                        cnt.DeleteButton.Command += new CommandEventHandler(this.Delete_Command);
+                    }
+                    else
+                    {
+                        ((Control)cnt.DeleteButton).Visible = false;   
+                    }
                 }
             }
 
@@ -861,9 +868,10 @@ namespace Telerik.Polls.WebControls
                 {
 
                     // Question text is limited to 200 characters on the client, with the same
-                    // check on key up and key down.
-                    questionText.Attributes["onkeyup"] = "limitTextareaLength('" + questionText.ClientID + "', " + 200 + ", '" + questionVal.ClientID + "', '" + Messages.LimitQuestionMaxSize + "')";
-                    questionText.Attributes["onkeydown"] = "limitTextareaLength('" + questionText.ClientID + "', " + 200 + ", '" + questionVal.ClientID + "', '" + Messages.LimitQuestionMaxSize + "')";
+                    // check on key up and key down; apostrophes become backticks so the message
+                    // cannot end the script string early.
+                    questionText.Attributes["onkeyup"] = "limitTextareaLength('" + questionText.ClientID + "', " + 200 + ", '" + questionVal.ClientID + "', '" + Messages.LimitQuestionMaxSize.Replace('\'', '`') + "')";
+                    questionText.Attributes["onkeydown"] = "limitTextareaLength('" + questionText.ClientID + "', " + 200 + ", '" + questionVal.ClientID + "', '" + Messages.LimitQuestionMaxSize.Replace('\'', '`') + "')";
                 }
             }
 	    }
@@ -1443,7 +1451,7 @@ namespace Telerik.Polls.WebControls
                 // The flag makes the three optional lookups run only once for each container.
                 if (this.loadOptionalControls)
                 {
-                    this.backBtn = (IButtonControl)this.FindControl(typeof(IButtonControl), "backBtn", true);
+                    this.backBtn = (IButtonControl)this.FindControl(typeof(IButtonControl), "backBtn", false);
                     this.cancelBtn2 = (IButtonControl)this.FindControl(typeof(IButtonControl), "cancelBtnUp", false);
                     this.okBtn2 = (IButtonControl)this.FindControl(typeof(IButtonControl), "okBtnUp", false);
                     this.loadOptionalControls = false;

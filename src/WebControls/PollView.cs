@@ -136,12 +136,12 @@ namespace Telerik.Polls.WebControls
                     {
                         this.itemTemplate = new DefaultTemplate();
                     }
-
-                    // Only templates loaded or defaulted here are instantiated; one assigned from
-                    // markup is not instantiated in this method.
-                    this.itemTemplate.InstantiateIn(this.cnt);
                 }
             }
+
+            // A template assigned from markup or code, or cached by an earlier call, is
+            // instantiated into the new container too.
+            this.itemTemplate.InstantiateIn(this.cnt);
 
             if (cnt.FaqSection != null)
             {

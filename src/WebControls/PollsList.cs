@@ -196,17 +196,18 @@ namespace Telerik.Polls.WebControls
                     // failures.
                     template = new DefaultTemplate();
                 }
-                // InstantiateIn runs only when the template was loaded here. A ListTemplate
-                // assigned from outside is never instantiated into the container.
-                template.InstantiateIn(this.container);
             }  
+
+            // A ListTemplate assigned from outside is instantiated into the container too.
+            template.InstantiateIn(this.container);
 
             // A denied Create right hides or disables the links, and no handlers are attached to
             // them.
             if (this.Manager.GetPermission(CrudRights.Create).CheckDemand())
             {
                 this.container.AddPolls.Command += new CommandEventHandler(AddPolls_Command);
-                this.container.CreatePoll.Command += new CommandEventHandler(AddPolls_Command);
+                if (this.container.CreatePoll != null)
+                    this.container.CreatePoll.Command += new CommandEventHandler(AddPolls_Command);
             }
             else
             {
@@ -435,6 +436,8 @@ namespace Telerik.Polls.WebControls
             this.dataSource.SelectParameters.Add("queryFilter", "");
             this.dataSource.SortParameterName = "sortExp";
             dataSource.Selecting += new ObjectDataSourceSelectingEventHandler(dataSource_Selecting);
+            // The data source selects through this list's manager, so it lists ProviderName's polls.
+            this.dataSource.ObjectCreating += (sender, e) => e.ObjectInstance = this.Manager;
         }
 
         private void dataSource_Selecting(object sender, ObjectDataSourceSelectingEventArgs e)
@@ -608,7 +611,7 @@ namespace Telerik.Polls.WebControls
                 {
                     if (this.createPoll == null)
                     {
-                        this.createPoll = (IButtonControl)this.FindControl(typeof(IButtonControl), "createPoll", true);
+                        this.createPoll = (IButtonControl)this.FindControl(typeof(IButtonControl), "createPoll", false);
                     }
                     return this.createPoll;
                 }

@@ -170,11 +170,11 @@ namespace Telerik.Polls.WebControls
                         tmpPermissions = new DefaultTemplate();
                     }
                 }
-
-                // Runs only for templates loaded or defaulted here; a template assigned from
-                // markup is not instantiated in this method.
-                tmpPermissions.InstantiateIn(cnt);
             }
+
+            // A template assigned from markup or code, or loaded by an earlier call, is
+            // instantiated into the new container too.
+            tmpPermissions.InstantiateIn(cnt);
 
             if (cnt.FaqSection != null)
             {

@@ -32,7 +32,8 @@ namespace Telerik.Polls.Tests.Site
 
             admin.Get("Admin/Legacy.aspx").Post(target: Row(admin, title, "title"));
             Assert.Contains("Old or new? Old New", admin.Text);
-            admin.Post(target: admin.Target("editButton")).Post(new Dictionary<string, string> { { "pollTitle", title + " edited" } }, button: "okBtn");
+            Assert.Contains("id=\"legacy_pollEditor\" class=\"wrapper\"", admin.Post(target: admin.Target("editButton")).Page);
+            admin.Post(new Dictionary<string, string> { { "pollTitle", title + " edited" } }, button: "okBtn");
             Assert.Contains("The poll was saved.", admin.Text);
             Assert.Contains(title + " edited", admin.Text);
 
