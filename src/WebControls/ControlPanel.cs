@@ -31,8 +31,7 @@ namespace Telerik.Polls.WebControls
             // any other type throws NotSupportedException.
             if (x is IAnswerItem && y is IAnswerItem)
             {
-                int result = ((IAnswerItem) x).SortOrder;
-                return result.CompareTo(((IAnswerItem) y).SortOrder);
+                return ((IAnswerItem) x).SortOrder.CompareTo(((IAnswerItem) y).SortOrder);
             }
 
             if (x is IQuestionItem && y is IQuestionItem)

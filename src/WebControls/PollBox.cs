@@ -172,10 +172,10 @@ namespace Telerik.Polls.WebControls
 		{
 			get
 			{
-				string o = (string)this.ViewState["ProviderName"];
-				if (o != null)
+				string providerName = (string)this.ViewState["ProviderName"];
+				if (providerName != null)
 				{
-					return (string)o;
+					return providerName;
 				}
 				return string.Empty;
 			}
@@ -774,9 +774,8 @@ namespace Telerik.Polls.WebControls
 					}
 					else
 					{
-						ListControl rbl = lc;
-						if (rbl.SelectedItem != null)
-							Manager.IncrementAnswerCount(new Guid(rbl.SelectedValue), 1);
+						if (lc.SelectedItem != null)
+							Manager.IncrementAnswerCount(new Guid(lc.SelectedValue), 1);
 					}
 				}
 			}

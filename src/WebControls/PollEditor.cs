@@ -808,11 +808,10 @@ namespace Telerik.Polls.WebControls
                         Repeater answerRepeater = c as Repeater;
                         answerRepeater.ItemCreated += repeater_ItemCreated;
 
-                        SortOrderComparer so = new SortOrderComparer();
                         // The answers are sorted in place through the adapter before binding, so
                         // that their IndexOf positions match the rows written by
                         // repeater_ItemCreated.
-                        ArrayList.Adapter(question.Answers).Sort(so);
+                        ArrayList.Adapter(question.Answers).Sort(new SortOrderComparer());
 
                         answerRepeater.DataSource = question.Answers;
                         answerRepeater.DataBind();
@@ -922,8 +921,7 @@ namespace Telerik.Polls.WebControls
                             
                 // Sorting before binding sets the positions that the hidden question fields
                 // record.
-                SortOrderComparer so = new SortOrderComparer();
-                ArrayList.Adapter(this.Poll.Questions).Sort(so);
+                ArrayList.Adapter(this.Poll.Questions).Sort(new SortOrderComparer());
 
                 if (this.cnt != null)
                 {

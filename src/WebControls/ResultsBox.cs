@@ -706,17 +706,17 @@ namespace Telerik.Polls.WebControls
         /// </summary>
         private double GetAnswerPercent(IAnswerItem ans)
         {
-            double totalAsnwers = 0;
+            double totalVotes = 0;
             foreach (IAnswerItem answer in ans.Question.Answers)
             {
-                totalAsnwers += answer.VoteCount;
+                totalVotes += answer.VoteCount;
             }
 
-            if (totalAsnwers == 0)
+            if (totalVotes == 0)
                 return 0;
 
             // For example, 3 votes out of 12 gives 25.0.
-            return (((double)ans.VoteCount / (double)totalAsnwers) * 100);
+            return ((ans.VoteCount / totalVotes) * 100);
         }
 
         /// <summary>

@@ -1364,8 +1364,7 @@ namespace Telerik.Polls.WebControls.Admin
 			// so each list passed in must hold only answers or only questions.
 			if (x is IAnswerItem && y is IAnswerItem)
 			{
-				int a = ((IAnswerItem)x).SortOrder;
-				return a.CompareTo(((IAnswerItem)y).SortOrder);
+				return ((IAnswerItem)x).SortOrder.CompareTo(((IAnswerItem)y).SortOrder);
 			}
 			else if (x is IQuestionItem && y is IQuestionItem)
 			{

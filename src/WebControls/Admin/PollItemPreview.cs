@@ -66,8 +66,7 @@ namespace Telerik.Polls.WebControls.Admin
 			get
 			{
 				// The preview answers to the same query parameter as its host view.
-				THost host = Host;
-				return host.ParameterKey;
+				return Host.ParameterKey;
 			}
 		}
 
@@ -83,8 +82,7 @@ namespace Telerik.Polls.WebControls.Admin
 		{
 			get
 			{
-				THost host = Host;
-				return host.Manager;
+				return Host.Manager;
 			}
 		}
 
