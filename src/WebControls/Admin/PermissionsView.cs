@@ -28,7 +28,7 @@ namespace Telerik.Polls.WebControls.Admin
         public const string PermissionsTemplateName = "Telerik.Polls.Resources.ControlTemplates.Backend.PermissionsView.ascx";
 
         /// <summary>
-        /// Resource file name for this view's messages. Nothing in the shown code reads it.
+        /// Resource file name for this view's messages. Nothing in the module reads it.
         /// </summary>
         public const string PermissionsLocalizationFile = "Telerik.Polls.Resources.Messages.resx";
 
