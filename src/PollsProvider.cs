@@ -358,16 +358,16 @@ namespace Telerik.Polls
         /// <summary>
         /// Sets the state variable to the selected value.   
         /// </summary>
-        /// <param name="p">The name of the variable.</param>
+        /// <param name="name">The name of the variable.</param>
         /// <param name="value">The new value of the variable.</param>
-        public abstract void SetVariable(string p, string value);
+        public abstract void SetVariable(string name, string value);
 
         /// <summary>
         /// Returns the value of a selected variable.
         /// </summary>
-        /// <param name="p">The name of the variable.</param>
+        /// <param name="name">The name of the variable.</param>
         /// <returns>The value of the variable.</returns>
-        public abstract string GetVariable(string p);
+        public abstract string GetVariable(string name);
 		#endregion
 
 

@@ -394,20 +394,20 @@ namespace Telerik.Polls.Data
 
         #region State variable
 
-        public override void SetVariable(string p, string value)
+        public override void SetVariable(string name, string value)
         {
             using (DbConnection connection = this.Open())
             {
                 this.Upsert(connection, null,
                     "UPDATE polls_Variables SET Value = @Value WHERE Name = @Name AND Application = @App",
                     "INSERT INTO polls_Variables (Application, Name, Value) VALUES (@App, @Name, @Value)",
-                    "@Name", p, "@Value", value);
+                    "@Name", name, "@Value", value);
             }
         }
 
-        public override string GetVariable(string p)
+        public override string GetVariable(string name)
         {
-            object value = this.ExecuteScalar("SELECT Value FROM polls_Variables WHERE Name = @Name AND Application = @App", "@Name", p);
+            object value = this.ExecuteScalar("SELECT Value FROM polls_Variables WHERE Name = @Name AND Application = @App", "@Name", name);
             return value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
         #endregion

@@ -918,16 +918,16 @@ namespace Telerik.Polls.WebControls
 				bool newChange = false;
 				string ipAddress = this.Context.Request.ServerVariables["REMOTE_ADDR"];
 
-				IIpAddressItem iip;
+				IIpAddressItem ipAddressItem;
 
 				try
 				{
-					iip = Manager.GetIPAddress(this.PollId, ipAddress);
+					ipAddressItem = Manager.GetIPAddress(this.PollId, ipAddress);
 					// The lock lasts IPReleaseTimeOut minutes from the stored vote time, measured
 					// in server local time. For example, with a vote at 10:00 and the default 120,
 					// the address stays locked until 12:00; the first check after that counts as
 					// expired.
-					if (DateTime.Now > iip.VoteDate.AddMinutes(IPReleaseTimeOut))
+					if (DateTime.Now > ipAddressItem.VoteDate.AddMinutes(IPReleaseTimeOut))
 					{
 						// On a read-only check an expired record is left in place. It is replaced
 						// only when an actual vote is recorded.

@@ -167,13 +167,13 @@ namespace Telerik.Polls.WebControls
             columnTitle.ItemStyle.CssClass = "gridTitle";
             this.radGrid.Columns.Add(columnTitle);
 
-            GridBoundColumn columnCreatiioDate = new GridBoundColumn();
-            columnCreatiioDate.DataFormatString = "{0:d}";
-            columnCreatiioDate.DataField = "CreationDate";
-            columnCreatiioDate.UniqueName = "Creation Date";
-            columnCreatiioDate.HeaderText = "Creation Date";
-            columnCreatiioDate.ShowSortIcon = true;
-            this.radGrid.Columns.Add(columnCreatiioDate);
+            GridBoundColumn columnCreationDate = new GridBoundColumn();
+            columnCreationDate.DataFormatString = "{0:d}";
+            columnCreationDate.DataField = "CreationDate";
+            columnCreationDate.UniqueName = "Creation Date";
+            columnCreationDate.HeaderText = "Creation Date";
+            columnCreationDate.ShowSortIcon = true;
+            this.radGrid.Columns.Add(columnCreationDate);
 
             GridBoundColumn columnVoterNumber = new GridBoundColumn();
             columnVoterNumber.DataField = "VoterNumber";

@@ -352,20 +352,18 @@ namespace Telerik.Polls.WebControls
 
 		}//end UpdatePoll()
 
-		private IAnswerItem UpdateAnswer(int ansId, string text, Color color, IQuestionItem question)
+		private IAnswerItem UpdateAnswer(int answerIndex, string text, Color color, IQuestionItem question)
 		{
-			// ansId is a position in question.Answers, not an answer ID.
-			IAnswerItem answer = question.Answers[ansId] as IAnswerItem;
+			IAnswerItem answer = question.Answers[answerIndex] as IAnswerItem;
 			answer.ChartColor = color.ToArgb();
 			answer.Text = text;
 			return answer;
 
 		}
 
-		private IQuestionItem UpdateQuestion(int questionId, string text, string selValue)
+		private IQuestionItem UpdateQuestion(int questionIndex, string text, string selValue)
 		{
-			// questionId is a position in Poll.Questions, not a question ID.
-			IQuestionItem question = (IQuestionItem)this.Poll.Questions[questionId];
+			IQuestionItem question = (IQuestionItem)this.Poll.Questions[questionIndex];
 			question.Text = text;
 			// The selected value must be a QuestionLayout name. Enum.Parse throws on anything
 			// else.
@@ -853,13 +851,13 @@ namespace Telerik.Polls.WebControls
 
                     if (c is LinkButton && c.ID == "deleteQuestion")
                     {
-                        LinkButton ibc = c as LinkButton;
-                        ibc.Attributes.Add("onclick", "return confirm('" + Messages.QuestionDeleteConfirmation + "');");
-                        MonitorChanges.BypassButtons(ibc);
+                        LinkButton deleteQuestion = c as LinkButton;
+                        deleteQuestion.Attributes.Add("onclick", "return confirm('" + Messages.QuestionDeleteConfirmation + "');");
+                        MonitorChanges.BypassButtons(deleteQuestion);
                         // The question's Guid is passed as text. deleteQuestion_Command compares
                         // it to question.ID.ToString().
-                        ibc.CommandArgument = question.ID.ToString();
-                        ibc.Command += this.deleteQuestion_Command;
+                        deleteQuestion.CommandArgument = question.ID.ToString();
+                        deleteQuestion.Command += this.deleteQuestion_Command;
                     }
                 }
 
@@ -997,11 +995,11 @@ namespace Telerik.Polls.WebControls
 			        continue;
 			    }
 
-			    LinkButton ibc = control as LinkButton;
-			    ibc.Attributes.Add("onclick", "return confirm('" + Messages.AnswerDeleteConfirmation + "')");
-			    MonitorChanges.BypassButtons(ibc);
-			    ibc.CommandArgument = answerItem.ID.ToString();
-			    ibc.Command += deleteAnswer_Command;
+			    LinkButton deleteAnswer = control as LinkButton;
+			    deleteAnswer.Attributes.Add("onclick", "return confirm('" + Messages.AnswerDeleteConfirmation + "')");
+			    MonitorChanges.BypassButtons(deleteAnswer);
+			    deleteAnswer.CommandArgument = answerItem.ID.ToString();
+			    deleteAnswer.Command += deleteAnswer_Command;
 			}
 
 		}

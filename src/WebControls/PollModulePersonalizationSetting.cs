@@ -72,12 +72,12 @@ namespace Telerik.Polls.WebControls
                 bool canEditModuleSettings = false;
                 // Visible when the user may view any security root that has rights defined. Roots
                 // with no rights entries are skipped.
-                foreach (Telerik.Security.Permissions.ISecured role in new PollModule().SecurityRoots.Values)
+                foreach (Telerik.Security.Permissions.ISecured root in new PollModule().SecurityRoots.Values)
                 {
-                    Rights rights = role.GetRights();
+                    Rights rights = root.GetRights();
                     if (rights.Keys.Count > 0)
                     {
-                        Telerik.Security.Permissions.ApplicationPermission permission = new Telerik.Security.Permissions.ApplicationPermission(role, Telerik.Security.Permissions.CrudRights.View);
+                        Telerik.Security.Permissions.ApplicationPermission permission = new Telerik.Security.Permissions.ApplicationPermission(root, Telerik.Security.Permissions.CrudRights.View);
                         if (permission.CheckDemand())
                         {
                             canEditModuleSettings = true;

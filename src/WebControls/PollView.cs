@@ -51,9 +51,9 @@ namespace Telerik.Polls.WebControls
             get
             {
                 // Null and empty both read as empty, which selects the provider's ViewTemplate.
-                string text1 = (string)this.ViewState["ItemTemplatePath"];
-                if (!string.IsNullOrEmpty(text1))
-                    return text1;
+                string path = (string)this.ViewState["ItemTemplatePath"];
+                if (!string.IsNullOrEmpty(path))
+                    return path;
 
                 return string.Empty;
             }

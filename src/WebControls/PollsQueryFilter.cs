@@ -112,42 +112,42 @@ namespace Telerik.Polls.WebControls
             {
                 // Only the text between the first and second '=' is used, so "Title=a=b" sets
                 // Title to "a".
-                string[] tmp = rawPair.Split('=');
+                string[] keyAndValue = rawPair.Split('=');
 
-                if (tmp.Length > 1)
+                if (keyAndValue.Length > 1)
                 {
-                    tmp[1] = HttpUtility.UrlDecode(tmp[1]);
+                    keyAndValue[1] = HttpUtility.UrlDecode(keyAndValue[1]);
 
                     // Keys match case-insensitively; unknown keys and pairs without '=' are
                     // skipped.
-                    switch (tmp[0].ToLower())
+                    switch (keyAndValue[0].ToLower())
                     {
                         case "title":
-                            this.Title = tmp[1];
+                            this.Title = keyAndValue[1];
                             break;
                         case "culture":
                             // Throws for a culture name that is not recognised.
-                            this.Culture = new CultureInfo(tmp[1]);
+                            this.Culture = new CultureInfo(keyAndValue[1]);
                             break;
                         case "owner":
-                            this.Owner = tmp[1];
+                            this.Owner = keyAndValue[1];
                             break;
                         case "startdate":
                             // Parsed with the current culture, matching the culture ToString used
                             // to format the date; a filter built under a different culture may
                             // fail to parse.
-                            this.StartDate = DateTime.Parse(tmp[1]);
+                            this.StartDate = DateTime.Parse(keyAndValue[1]);
                             break;
                         case "enddate":
-                            this.EndDate = DateTime.Parse(tmp[1]);
+                            this.EndDate = DateTime.Parse(keyAndValue[1]);
                             break;
                         case "showactive":
                             // bool.Parse accepts "True"/"False" in any case and throws for
                             // anything else.
-                            this.ShowActive = bool.Parse(tmp[1]);
+                            this.ShowActive = bool.Parse(keyAndValue[1]);
                             break;
                         case "active":
-                            this.Active = bool.Parse(tmp[1]);
+                            this.Active = bool.Parse(keyAndValue[1]);
                             break;
                     } 
                 }

@@ -728,14 +728,14 @@ namespace Telerik.Polls.WebControls.Admin
 		/// <summary>
 		/// Updates the answer with an specified text and sort order. Answer's Questions prop should be set.
 		/// </summary>
-		/// <param name="ansId">The answer id.</param>
+		/// <param name="answerIndex">The answer's position in the question.</param>
 		/// <param name="text">The text.</param>
 		/// <param name="color">The color of the answer.</param>
 		/// <param name="question">The question in which is this answer contained.</param>
 		/// <returns>Answer Object</returns>
-		private IAnswerItem UpdateAnswer(int ansId, string text, Color color, IQuestionItem question)
+		private IAnswerItem UpdateAnswer(int answerIndex, string text, Color color, IQuestionItem question)
 		{
-			IAnswerItem ans = (IAnswerItem)question.Answers[ansId];
+			IAnswerItem ans = (IAnswerItem)question.Answers[answerIndex];
 			// The colour is stored as a 32-bit ARGB integer; for example, opaque red is FF FF 00
 			// 00, which reads as -65536.
 			ans.ChartColor = color.ToArgb();
@@ -747,13 +747,13 @@ namespace Telerik.Polls.WebControls.Admin
 		/// <summary>
 		/// Updates the question with a specified text and layout.
 		/// </summary>
-		/// <param name="questionId">The question id.</param>
+		/// <param name="questionIndex">The question's position in the poll.</param>
 		/// <param name="text">The text.</param>
 		/// <param name="selValue">Shows whether the question will be Horizontal or Vertical.</param>
 		/// <returns>Question Object</returns>
-		private IQuestionItem UpdateQuestion(int questionId, string text, string selValue)
+		private IQuestionItem UpdateQuestion(int questionIndex, string text, string selValue)
 		{
-			IQuestionItem question = (IQuestionItem)Poll.Questions[questionId];
+			IQuestionItem question = (IQuestionItem)Poll.Questions[questionIndex];
 			question.Text = text;
 			// selValue must name a QuestionLayout member exactly, otherwise Enum.Parse throws.
 			question.Layout = (QuestionLayout)Enum.Parse(typeof(QuestionLayout), selValue);
@@ -1089,10 +1089,10 @@ namespace Telerik.Polls.WebControls.Admin
 
 			String args = e.CommandArgument.ToString();
 
-			String[] temp = args.Split(new Char[] { ';' });
+			String[] parts = args.Split(new Char[] { ';' });
 
-			Guid id = new Guid(temp[0]);
-			int index = int.Parse(temp[1]);
+			Guid id = new Guid(parts[0]);
+			int index = int.Parse(parts[1]);
 
 			IQuestionItem question = Manager.GetQuestionById(id);
 

@@ -36,7 +36,7 @@ namespace Telerik.Polls.WebControls.Admin
 
         private bool isItemInserted;
         private ObjectDataSource dataSource;
-        private string itmeViewUrl;
+        private string itemViewUrl;
         private string itemEditUrl;
         [WebSysTemplate(ListTemplateName, "PollItemsList_Template_Desc", "/Polls/", false, "2009-01-15")]
         public override string LayoutTemplatePath
@@ -80,11 +80,11 @@ namespace Telerik.Polls.WebControls.Admin
         {
             get
             {
-                if (itmeViewUrl == null)
+                if (itemViewUrl == null)
                 {
-                    itmeViewUrl = CreateHostViewCommand<PollItemPreview<THost>>("{#ID#}");
+                    itemViewUrl = CreateHostViewCommand<PollItemPreview<THost>>("{#ID#}");
                 }
-                return itmeViewUrl;
+                return itemViewUrl;
             }
         }
         public virtual string ItemEditUrl
